@@ -75,9 +75,9 @@ namespace CU_Power_NFCB
             {
                 String name = section.Name.LocalName, channel = name.EndsWith("_2") ? "_2" : "";
                 name = name[..^channel.Length];
-                if (!ParseFailed.TryGetValue(name, out FlashReturnResult failed) || Field(name + "_Enable" + channel) == null)
-                    return Parse_XML_Failed;
-                Field(name + "_Enable" + channel).SetValue(null, true);
+                FieldInfo flag = Field(name + "_Enable" + channel);
+                if (!ParseFailed.TryGetValue(name, out FlashReturnResult failed) || flag == null) return Parse_XML_Failed;
+                flag.SetValue(null, true);
                 foreach (XElement setting in section.Elements())
                 {
                     FieldInfo field = Field("XML_" + setting.Name.LocalName);
