@@ -9,8 +9,6 @@ using System.Reflection;
 using System.Text;
 using System.Xml;
 using System.Xml.Linq;
-using System.Xml.Serialization;
-using static CU_Power_NFCB.Program;
 using static CU_Power_NFCB.Program.FlashReturnResult;
 using static FEDM.Core.TagHandler.TH_ISO15693_200_SM;
 
